@@ -1,0 +1,10 @@
+/*
+ * Exposes the default term length in months and the payment day.
+ */
+namespace EczaneAjandam.Application.Sgk;
+
+public interface ISgkSettings
+{
+    int DefaultTermMonths { get; }
+    int DefaultPaymentDay { get; }
+}

@@ -1,0 +1,9 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace EczaneAjandam.Infrastructure.Persistence.Migrations;
+
+public partial class AddPatientModule : Migration
+{
+}
