@@ -7,7 +7,7 @@ using EczaneAjandam.Domain.Enums;
 
 namespace EczaneAjandam.Application.Reminders;
 
-public sealed class DateCalculationService : IDateCalculationService
+public sealed partial class DateCalculationService : IDateCalculationService
 {
     public int ResolveEarlyDays(bool isReported, int? earlyDaysOverride, int reportedDefault, int nonReportedDefault)
     {
@@ -42,31 +42,31 @@ public sealed class DateCalculationService : IDateCalculationService
         {
             // Printed is checked before any date, so even a null or past due date yields this
             // status.
-            return ReminderStatus.YazildiTakipEdiliyor;
+            return ReminderStatus.IlacYazdirildi;
         }
 
         if (finalDueDate is null)
         {
-            return ReminderStatus.Geldi;
+            return ReminderStatus.Bekliyor;
         }
 
         var due = finalDueDate.Value;
         if (due > today)
         {
-            return ReminderStatus.Geldi;
+            return ReminderStatus.Bekliyor;
         }
 
         if (due == today)
         {
-            return ReminderStatus.YaklasiyorBugun;
+            return ReminderStatus.Bugun;
         }
 
-        return ReminderStatus.GecikmisVarYok;
+        return ReminderStatus.Gecikti;
     }
 
     public bool CanRemind(DateOnly? finalDueDate, DateOnly today)
     {
-        // A null due date never allows a reminder, although DeriveTimeStatus maps null to Geldi.
+        // A null due date never allows a reminder, although DeriveTimeStatus maps null to Bekliyor.
         return finalDueDate is not null && today >= finalDueDate.Value;
     }
 }

@@ -18,7 +18,7 @@ namespace EczaneAjandam.Application.Reminders;
 /// <summary>
 /// Tarih hesaplama. Görünüm/DB'den bağımsız saf mantık.
 /// </summary>
-public interface IDateCalculationService
+public partial interface IDateCalculationService
 {
     int ResolveEarlyDays(bool isReported, int? earlyDaysOverride, int reportedDefault, int nonReportedDefault);
     /// <summary>

@@ -4,13 +4,13 @@
  */
 namespace EczaneAjandam.Application.Reminders;
 
-public interface IDateCalculationService
+public partial interface IDateCalculationService
 {
     DateOnly FirstReminderDate(DateOnly deliveryDate, int birthDay);
     DateOnly NextReminderDate(DateOnly todayDate, int birthDay);
 }
 
-public sealed class DateCalculationService : IDateCalculationService
+public sealed partial class DateCalculationService : IDateCalculationService
 {
     public DateOnly FirstReminderDate(DateOnly deliveryDate, int birthDay)
     {

@@ -5,7 +5,7 @@
 namespace EczaneAjandam.Application.Settings;
 
 // Reported = 15, Not reported = 0.
-public sealed class DefaultReminderSettings : IReminderSettings
+public sealed partial class DefaultReminderSettings : IReminderSettings
 {
     public int ReportedDefaultDays => 15;
     public int NonReportedDefaultDays => 0;

@@ -3,7 +3,7 @@
  */
 namespace EczaneAjandam.Application.Settings;
 
-public interface IReminderSettings
+public partial interface IReminderSettings
 {
     int ReportedDefaultDays { get; }
     int NonReportedDefaultDays { get; }

@@ -7,7 +7,7 @@ using EczaneAjandam.Core.Constants;
 
 namespace EczaneAjandam.Application.Settings;
 
-public interface IReminderSettings
+public partial interface IReminderSettings
 {
     List<int> Milestones { get; }
     bool EnableFollowUp { get; }
@@ -16,7 +16,7 @@ public interface IReminderSettings
     bool UseBirthDayAsFixedReminderDay { get; }
 }
 
-public sealed class DefaultReminderSettings : IReminderSettings
+public sealed partial class DefaultReminderSettings : IReminderSettings
 {
     /// <summary>
     /// Four milestones stored as the enum's integer values; the list is mutable and the instance is

@@ -3,7 +3,7 @@
  */
 namespace EczaneAjandam.Application.Sgk;
 
-public sealed class DefaultSgkSettings : ISgkSettings
+public sealed partial class DefaultSgkSettings : ISgkSettings
 {
     public int DefaultTermMonths => 3;
     public int DefaultPaymentDay => 15;

@@ -3,7 +3,7 @@
  */
 namespace EczaneAjandam.Application.Sgk;
 
-public interface ISgkSettings
+public partial interface ISgkSettings
 {
     int DefaultTermMonths { get; }
     int DefaultPaymentDay { get; }

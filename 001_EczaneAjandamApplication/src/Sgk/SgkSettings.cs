@@ -4,14 +4,14 @@
  */
 namespace EczaneAjandam.Application.Sgk;
 
-public interface ISgkSettings
+public partial interface ISgkSettings
 {
     int DefaultPaymentDueMonth { get; }
     int DefaultConversionValidDays { get; }
     int DefaultWarningBeforeDays { get; }
 }
 
-public sealed class DefaultSgkSettings : ISgkSettings
+public sealed partial class DefaultSgkSettings : ISgkSettings
 {
     public int DefaultPaymentDueMonth => 12;
 

@@ -17,25 +17,25 @@ public sealed class WarehouseCalculationService : IWarehouseCalculationService
         => total - returnAmount - discount - offset;
 
     /// <summary>
-    /// Custom uses customDays clamped at zero, so null or negative gives 0; EndOfMonth3 and unknown
+    /// Ozel uses customDays clamped at zero, so null or negative gives 0; Ay3 and unknown
     /// values also give 0 here.
     /// </summary>
     public int TermDays(TermType type, int? customDays) => type switch
     {
-        TermType.Days30 => 30,
-        TermType.Days45 => 45,
-        TermType.Days60 => 60,
-        TermType.Days90 => 90,
-        TermType.Custom => Math.Max(0, customDays ?? 0),
+        TermType.Gun30 => 30,
+        TermType.Gun45 => 45,
+        TermType.Gun60 => 60,
+        TermType.Gun90 => 90,
+        TermType.Ozel => Math.Max(0, customDays ?? 0),
         _ => 0
     };
 
     public DateOnly ResolveBaseDate(VadeStartBasis basis, DateOnly statementDate, DateOnly? manualDate)
         => basis switch
         {
-            VadeStartBasis.Statement => statementDate,
-            VadeStartBasis.EndOfMonth => new DateOnly(statementDate.Year, statementDate.Month, DateTime.DaysInMonth(statementDate.Year, statementDate.Month)),
-            VadeStartBasis.Manual => manualDate ?? statementDate,
+            VadeStartBasis.EkstreTarihi => statementDate,
+            VadeStartBasis.AySonu => new DateOnly(statementDate.Year, statementDate.Month, DateTime.DaysInMonth(statementDate.Year, statementDate.Month)),
+            VadeStartBasis.Manuel => manualDate ?? statementDate,
             _ => statementDate
         };
 
@@ -44,7 +44,7 @@ public sealed class WarehouseCalculationService : IWarehouseCalculationService
     /// last day of February.
     /// </summary>
     public DateOnly CalculateDueDate(DateOnly baseDate, TermType type, int? customDays)
-        => type == TermType.EndOfMonth3 ? baseDate.AddMonths(3) : baseDate.AddDays(TermDays(type, customDays));
+        => type == TermType.Ay3 ? baseDate.AddMonths(3) : baseDate.AddDays(TermDays(type, customDays));
 
     /// <summary>
     /// A user-defined date always wins, and null comes back only when both are null.
