@@ -37,7 +37,7 @@ public sealed class CalendarService : ICalendarService
                 && m.FinalDueDate != null
                 && m.FinalDueDate >= from
                 && m.FinalDueDate <= to
-                && m.ReminderStatus != ReminderStatus.Completed) // tamamlandi haric
+                && m.ReminderStatus != ReminderStatus.IlacYazdirildi) // tamamlandi haric
             .ToListAsync(ct);
 
         // Records whose Patient did not load are dropped here, after the query, so
@@ -48,7 +48,7 @@ public sealed class CalendarService : ICalendarService
             var names = g.Select(m => m.MedicineName).ToList();
             // Summarize turns ["A","B","C"] with unit "ilaç" into "3 ilaç: A, B, C", and a single
             // medicine into just its name.
-            events.Add(new CalendarEvent(g.Key.Date, null, CalendarEventType.PatientReminder,
+            events.Add(new CalendarEvent(g.Key.Date, null, CalendarEventType.Ilac,
                 g.First().Patient.FullName, Summarize(names, "ilaç")));
         }
 
@@ -57,7 +57,7 @@ public sealed class CalendarService : ICalendarService
             .Include(i => i.Group)
             .Where(i => i.FinalDueDate != null
                 && i.FinalDueDate >= from && i.FinalDueDate <= to
-                && i.Status != SgkInvoiceStatus.Paid && i.Status != SgkInvoiceStatus.Cancelled) // odenmis / iptal edilmis haric
+                && i.Status != SgkInvoiceStatus.TamamiOdendi && i.Status != SgkInvoiceStatus.IptalEdildi) // odenmis / iptal edilmis haric
             .ToListAsync(ct);
 
         // A null group name is a key value of its own, so invoices without a group form a separate
@@ -67,7 +67,7 @@ public sealed class CalendarService : ICalendarService
             // Distinct counts two invoices for the same month and year as one period, so the count
             // shown can be lower than the number of invoices.
             var periods = g.Select(i => $"Dönem {i.Month}/{i.Year}").Distinct().ToList();
-            events.Add(new CalendarEvent(g.Key.Date, null, CalendarEventType.SgkInvoiceDue,
+            events.Add(new CalendarEvent(g.Key.Date, null, CalendarEventType.Sgk,
                 $"SGK: {g.Key.Group}", Summarize(periods, "fatura")));
         }
 
@@ -93,7 +93,7 @@ public sealed class CalendarService : ICalendarService
                 .Where(d => !string.IsNullOrWhiteSpace(d))
                 .Select(d => d!)
                 .ToList();
-            events.Add(new CalendarEvent(g.Key.Date, null, CalendarEventType.WarehouseStatement,
+            events.Add(new CalendarEvent(g.Key.Date, null, CalendarEventType.Depo,
                 $"Depo: {g.Key.Warehouse}", Summarize(descriptions, "kalem")));
         }
 
@@ -104,7 +104,7 @@ public sealed class CalendarService : ICalendarService
 
         // Agenda items are not grouped. Each entry keeps its own time and description.
         foreach (var a in agenda)
-            events.Add(new CalendarEvent(a.Date, a.Time, CalendarEventType.GeneralAgenda, a.Title, a.Description));
+            events.Add(new CalendarEvent(a.Date, a.Time, CalendarEventType.Ajanda, a.Title, a.Description));
 
         // Saati olmayan event'ler gunun basinda, saati olanlar saate gore siralanir.
         return events.OrderBy(e => e.Date).ThenBy(e => e.Time ?? TimeOnly.MinValue).ToList();

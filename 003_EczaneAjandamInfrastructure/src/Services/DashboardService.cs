@@ -37,9 +37,9 @@ public sealed class DashboardService : IDashboardService
             .Where(m => m.IsActive
                         && m.ReminderEnabled
                         && m.FinalDueDate != null
-                        && m.ReminderStatus != Domain.Enums.ReminderStatus.Closed
-                        && m.ReminderStatus != Domain.Enums.ReminderStatus.Cancelled
-                        && m.ReminderStatus != Domain.Enums.ReminderStatus.WarehouseDebt);
+                        && m.ReminderStatus != Domain.Enums.ReminderStatus.IlacYazdirildi
+                        && m.ReminderStatus != Domain.Enums.ReminderStatus.IptalEdildi
+                        && m.ReminderStatus != Domain.Enums.ReminderStatus.Hatirlatildi);
 
         // Counts distinct patients, not records, so a patient with two medicines due today counts
         // once.
@@ -52,8 +52,8 @@ public sealed class DashboardService : IDashboardService
         // SGK invoices
         var invoices = _db.SgkInvoices
             .Where(i => i.FinalDueDate != null
-                        && i.Status != Domain.Enums.SgkInvoiceStatus.Closed
-                        && i.Status != Domain.Enums.SgkInvoiceStatus.Cancelled);
+                        && i.Status != Domain.Enums.SgkInvoiceStatus.TamamiOdendi
+                        && i.Status != Domain.Enums.SgkInvoiceStatus.IptalEdildi);
 
         var monthToCollect = await invoices
             .Where(i => i.FinalDueDate >= monthStart && i.FinalDueDate <= monthEnd)

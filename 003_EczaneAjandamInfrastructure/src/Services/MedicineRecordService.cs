@@ -101,9 +101,9 @@ public sealed partial class MedicineRecordService : IMedicineRecordService
         record.PrintedAt = null;
         record.Result = null;
         // After the printed state is cleared, a record that was already reminded goes back to
-        // Reminded. Otherwise its status is derived again from its final due date and today.
+        // Hatirlatildi. Otherwise its status is derived again from its final due date and today.
         record.ReminderStatus = record.RemindedAt.HasValue
-            ? ReminderStatus.Reminded
+            ? ReminderStatus.Hatirlatildi
             : _calc.DeriveTimeStatus(record.FinalDueDate, _clock.Today, false);
         await _db.SaveChangesAsync(ct);
         return Result.Basarili();

@@ -76,7 +76,7 @@ public sealed class ReminderActionService : IReminderActionService
         ReminderStatus.Ulasilamadi => "Ulaşılamadı",
         ReminderStatus.IlacYazdirildi => "İlaçlar yazdırıldı",
         ReminderStatus.Ertelendi => "Ertelendi",
-        ReminderStatus.Iptal => "İptal edildi",
+        ReminderStatus.IptalEdildi => "İptal edildi",
         _ => status.ToString()
     };
 }

@@ -1,9 +1,9 @@
 /*
  * Builds reminder lists from patient medicine records that have reminders switched on. Every read
  * starts from BaseQuery, which loads each record with its patient and the patient's contacts and
- * drops inactive, skipped and passive records. PendingQuery also drops postponed (Ertelendi)
+ * drops inactive, cancelled and printed records. PendingQuery also drops reminded (Hatirlatildi)
  * records, and the due, upcoming and grouped lists filter it on FinalDueDate against the clock's
- * today. The reminded list uses BaseQuery and keeps only postponed records by RemindedAt. Records
+ * today. The reminded list uses BaseQuery and keeps only reminded records by RemindedAt. Records
  * whose patient did not load are dropped in memory, and the rest go through Map with the same
  * today.
  */
@@ -94,10 +94,10 @@ public sealed partial class ReminderService : IReminderService
         // today, so that whole day is included.
         var since = today.AddDays(-Math.Abs(days)).ToDateTime(TimeOnly.MinValue);
 
-        // BaseQuery is needed here, since PendingQuery filters out the Ertelendi records this list
+        // BaseQuery is needed here, since PendingQuery filters out the Hatirlatildi records this list
         // is built from.
         var rows = await BaseQuery()
-            .Where(m => m.ReminderStatus == ReminderStatus.Ertelendi
+            .Where(m => m.ReminderStatus == ReminderStatus.Hatirlatildi
                 && m.RemindedAt != null && m.RemindedAt >= since)
             .OrderByDescending(m => m.RemindedAt)
             .ToListAsync(ct);
@@ -112,7 +112,7 @@ public sealed partial class ReminderService : IReminderService
                 return new PatientReminderGroup(g.Key, recent[0].PatientFullName,
                     g.Select(i => i.PrimaryPhone).FirstOrDefault(p => !string.IsNullOrWhiteSpace(p)),
                     recent, Array.Empty<ReminderListItem>(),
-                    recent.Min(i => i.FinalDueDate), ReminderStatus.Ertelendi, true,
+                    recent.Min(i => i.FinalDueDate), ReminderStatus.Hatirlatildi, true,
                     recent.Max(i => i.RemindedAt));
             })
             .OrderByDescending(g => g.LastRemindedAt).ThenBy(g => g.PatientFullName, TurkishNameComparer)
@@ -120,16 +120,16 @@ public sealed partial class ReminderService : IReminderService
     }
 
     /// <summary>
-    /// Gruptaki en kötü durum: gecikmiş kayıt varsa Gecikmis, vadesi gelen kayıt
-    /// varsa VadesiGeldi, yoksa YaklasiyorZaten.
+    /// Gruptaki en kötü durum: gecikmiş kayıt varsa Gecikti, vadesi gelen kayıt
+    /// varsa Bugun, yoksa Bekliyor.
     /// </summary>
     private static ReminderStatus WorstStatus(IReadOnlyList<ReminderListItem> due, IReadOnlyList<ReminderListItem> upcoming)
     {
         // A negative DaysDiff marks an overdue item; failing that, a non-empty due list holds only
         // items due today.
-        if (due.Any(i => i.DaysDiff < 0)) return ReminderStatus.Gecikmis;
-        if (due.Count > 0) return ReminderStatus.VadesiGeldi;
-        return ReminderStatus.YaklasiyorZaten;
+        if (due.Any(i => i.DaysDiff < 0)) return ReminderStatus.Gecikti;
+        if (due.Count > 0) return ReminderStatus.Bugun;
+        return ReminderStatus.Bekliyor;
     }
 
     /// <summary>
@@ -139,9 +139,9 @@ public sealed partial class ReminderService : IReminderService
         _db.PatientMedicineRecords.AsNoTracking()
             .Include(m => m.Patient).ThenInclude(p => p!.Contacts)
             .Where(m => m.IsActive && m.ReminderEnabled
-                && m.ReminderStatus != ReminderStatus.Atlandi
-                && m.ReminderStatus != ReminderStatus.Pasif);
+                && m.ReminderStatus != ReminderStatus.IptalEdildi
+                && m.ReminderStatus != ReminderStatus.IlacYazdirildi);
 
     private IQueryable<PatientMedicineRecord> PendingQuery() =>
-        BaseQuery().Where(m => m.ReminderStatus != ReminderStatus.Ertelendi);
+        BaseQuery().Where(m => m.ReminderStatus != ReminderStatus.Hatirlatildi);
 }

@@ -88,8 +88,8 @@ public sealed class ReportService : IReportService
             .Where(i => i.FinalDueDate != null
                      && i.FinalDueDate >= monthStart
                      && i.FinalDueDate <= monthEnd
-                     && i.Status != Domain.Enums.SgkInvoicePaymentStatus.Paid
-                     && i.Status != Domain.Enums.SgkInvoicePaymentStatus.DifferenceTrackingDone)
+                     && i.Status != Domain.Enums.SgkInvoiceStatus.TamamiOdendi
+                     && i.Status != Domain.Enums.SgkInvoiceStatus.IptalEdildi)
             .ToListAsync(ct);
 
         // Receivables keep the database order, with no sort applied. The period comes from the
@@ -275,10 +275,10 @@ public sealed class ReportService : IReportService
         // If no patient matches the id, the record query still runs, and the report shows "-" as
         // the name.
         var patient = await _db.Patients.AsNoTracking().FirstOrDefaultAsync(p => p.Id == patientId, ct);
-        // Inactive records and records whose reminder status is Completed are left out of both
+        // Inactive records and records whose reminder status is IlacYazdirildi are left out of both
         // lists.
         var records = await _db.PatientMedicineRecords.AsNoTracking()
-            .Where(m => m.PatientId == patientId && m.IsActive && m.ReminderStatus != PatientMedicineReminderStatus.Completed)
+            .Where(m => m.PatientId == patientId && m.IsActive && m.ReminderStatus != ReminderStatus.IlacYazdirildi)
             .ToListAsync(ct);
 
         // Biten: son ödeme tarihi bugün veya geçmiş. Bitiş tarihi normal bitiş, yoksa son ödeme; artan sırayla.

@@ -207,12 +207,12 @@ public sealed class SgkInvoiceService : ISgkInvoiceService
     private SgkInvoiceStatus DeriveStatus(SgkInvoice invoice)
     {
         // Checks run in order, and the first match wins. With an expected net of 8500, payments of
-        // 8500 give Odendi and payments of 400 give KismenOdendi. With no payments and a due date
-        // before today, the result is Geciken. If the expected net is zero or less, Odendi is
+        // 8500 give TamamiOdendi and payments of 400 give KismiOdendi. With no payments and a due date
+        // before today, the result is Gecikti. If the expected net is zero or less, TamamiOdendi is
         // never returned.
-        if (invoice.ExpectedNet > 0 && invoice.PaidAmount >= invoice.ExpectedNet) return SgkInvoiceStatus.Odendi;
-        if (invoice.PaidAmount > 0) return SgkInvoiceStatus.KismenOdendi;
-        if (invoice.FinalDueDate is { } due && due < _clock.Today) return SgkInvoiceStatus.Geciken;
-        return SgkInvoiceStatus.Bekliyor;
+        if (invoice.ExpectedNet > 0 && invoice.PaidAmount >= invoice.ExpectedNet) return SgkInvoiceStatus.TamamiOdendi;
+        if (invoice.PaidAmount > 0) return SgkInvoiceStatus.KismiOdendi;
+        if (invoice.FinalDueDate is { } due && due < _clock.Today) return SgkInvoiceStatus.Gecikti;
+        return SgkInvoiceStatus.OdemeBekleniyor;
     }
 }

@@ -17,7 +17,10 @@ namespace EczaneAjandam.Infrastructure.Services;
 /// <inheritdoc />
 public sealed class UpdateService : IUpdateService
 {
-    private const string SurumUrl = "https://updates.example/surum-ajandam.json";
+    // ECZANEAJANDAM_SURUM_URL points the check at another version file, such as one served on this
+    // machine.
+    private static string SurumUrl =>
+        Environment.GetEnvironmentVariable("ECZANEAJANDAM_SURUM_URL") ?? "https://updates.example/surum-ajandam.json";
     private static readonly TimeSpan Zaman = TimeSpan.FromSeconds(6);
     private readonly ISecurityService _security;
 

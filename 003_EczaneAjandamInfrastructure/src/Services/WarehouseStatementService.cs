@@ -44,7 +44,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
 
     /// <summary>
     /// Rejects an unknown warehouse before anything is written. A new statement has no items or
-    /// payments, so RemainingAmount is set equal to the computed net and status starts as Bekliyor,
+    /// payments, so RemainingAmount is set equal to the computed net and status starts as Olusturuldu,
     /// without calling RecomputeStatementAsync.
     /// </summary>
     public async Task<Result<Guid>> CreateStatementAsync(WarehouseStatementInput input, CancellationToken ct = default)
@@ -57,7 +57,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
         {
             WarehouseId = input.WarehouseId, Year = input.Year, Month = input.Month, StatementDate = input.StatementDate,
             TotalPurchase = input.TotalPurchase, ReturnAmount = input.ReturnAmount, Discount = input.Discount, Offset = input.Offset,
-            NetPayable = net, RemainingAmount = net, Status = WarehouseStatus.Bekliyor, Note = input.Note
+            NetPayable = net, RemainingAmount = net, Status = WarehouseStatus.Olusturuldu, Note = input.Note
         };
         await _db.WarehouseStatements.AddAsync(statement, ct);
         await _db.SaveChangesAsync(ct);
@@ -115,7 +115,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
         item.FinalDueDateEnd = input.UserDefinedDueDateEnd;
         // PaidAmount is summed again from stored payments, so lowering ItemAmount keeps the totals
         // consistent. For example, cutting 500 to 300 with 350 paid gives a remaining amount of
-        // -50, and status becomes OdendiKapali because 350 >= 300.
+        // -50, and status becomes TamamiOdendi because 350 >= 300.
         var paidSum = await _db.WarehousePayments.Where(p => p.ItemId == itemId).ToListAsync(ct);
         item.PaidAmount = paidSum.Sum(p => p.Amount);
         item.RemainingAmount = item.ItemAmount - item.PaidAmount;
@@ -176,7 +176,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
     /// <summary>
     /// The statement's existence is checked before the amount. A return never changes statement or
     /// item totals. Its amount shows up only through PendingReturnAmountAsync and
-    /// GetDuePaymentsAsync, and only when Handling is SonrakiOdemedenDus.
+    /// GetDuePaymentsAsync, and only when Handling is EkstredenDusecek.
     /// </summary>
     public async Task<Result<Guid>> AddReturnAsync(Guid statementId, WarehouseReturnInput input, CancellationToken ct = default)
     {
@@ -209,7 +209,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
     /// </summary>
     public async Task<decimal> PendingReturnAmountAsync(Guid statementId, CancellationToken ct = default)
         => await _db.WarehouseReturns
-            .Where(r => r.StatementId == statementId && r.Handling == WarehouseReturnHandling.SonrakiOdemedenDus)
+            .Where(r => r.StatementId == statementId && r.Handling == ReturnHandling.EkstredenDusecek)
             .SumAsync(r => (decimal?)r.Amount, ct) ?? 0m;
 
     /// <summary>
@@ -225,7 +225,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
 
     /// <summary>
     /// Due dates are derived from the statement's own StatementDate. Because a new item has nothing
-    /// paid, DeriveItemStatus can only return VadesiGecmis or AcikOdenmedi here, depending on
+    /// paid, DeriveItemStatus can only return Gecikti or OdemeBekleniyor here, depending on
     /// whether the final due date is already past.
     /// </summary>
     public async Task<Result<Guid>> AddItemAsync(Guid statementId, WarehouseItemInput input, CancellationToken ct = default)
@@ -308,7 +308,7 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
         // actually appear among the due items.
         var statementIds = items.Select(x => x.StatementId).Distinct().ToList();
         var pendingReturns = await _db.WarehouseReturns
-            .Where(r => statementIds.Contains(r.StatementId) && r.Handling == WarehouseReturnHandling.SonrakiOdemedenDus)
+            .Where(r => statementIds.Contains(r.StatementId) && r.Handling == ReturnHandling.EkstredenDusecek)
             .GroupBy(r => r.StatementId)
             .Select(g => new { StatementId = g.Key, Total = g.Sum(r => r.Amount) })
             .ToDictionaryAsync(x => x.StatementId, x => x.Total, ct);
@@ -353,23 +353,23 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
     /// </summary>
     private WarehouseStatus DeriveItemStatus(decimal paid, decimal amount, DateOnly? finalDue)
     {
-        if (amount > 0 && paid >= amount) return WarehouseStatus.OdendiKapali;
+        if (amount > 0 && paid >= amount) return WarehouseStatus.TamamiOdendi;
         if (paid > 0) return WarehouseStatus.KismiOdendi;
-        if (finalDue is { } d && d < _clock.Today) return WarehouseStatus.VadesiGecmis;
-        return WarehouseStatus.AcikOdenmedi;
+        if (finalDue is { } d && d < _clock.Today) return WarehouseStatus.Gecikti;
+        return WarehouseStatus.OdemeBekleniyor;
     }
 
     /// <summary>
-    /// Uses the same precedence as items, but against NetPayable. VadesiGecmis needs an item that
-    /// is past due and still has a remaining amount above zero. Bekliyor is returned only when
+    /// Uses the same precedence as items, but against NetPayable. Gecikti needs an item that
+    /// is past due and still has a remaining amount above zero. Olusturuldu is returned only when
     /// nothing is paid and the statement has no items at all.
     /// </summary>
     private WarehouseStatus DeriveStatementStatus(WarehouseStatement statement, List<WarehouseStatementItem> items)
     {
-        if (statement.NetPayable > 0 && statement.PaidAmount >= statement.NetPayable) return WarehouseStatus.OdendiKapali;
+        if (statement.NetPayable > 0 && statement.PaidAmount >= statement.NetPayable) return WarehouseStatus.TamamiOdendi;
         if (statement.PaidAmount > 0) return WarehouseStatus.KismiOdendi;
-        if (items.Any(i => i.FinalDueDate is { } d && d < _clock.Today && i.RemainingAmount > 0)) return WarehouseStatus.VadesiGecmis;
-        if (items.Count > 0) return WarehouseStatus.AcikOdenmedi;
-        return WarehouseStatus.Bekliyor;
+        if (items.Any(i => i.FinalDueDate is { } d && d < _clock.Today && i.RemainingAmount > 0)) return WarehouseStatus.Gecikti;
+        if (items.Count > 0) return WarehouseStatus.OdemeBekleniyor;
+        return WarehouseStatus.Olusturuldu;
     }
 }

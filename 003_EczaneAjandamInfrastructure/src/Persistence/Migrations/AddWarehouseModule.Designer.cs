@@ -8,6 +8,8 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace EczaneAjandam.Infrastructure.Persistence.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20250601000200_AddWarehouseModule")]
 public partial class AddWarehouseModule : Migration
 {
     /// <inheritdoc />
