@@ -9,6 +9,7 @@ using EczaneAjandam.Infrastructure.Common;
 
 namespace EczaneAjandam.Infrastructure.Security;
 
+[System.Runtime.Versioning.SupportedOSPlatform("windows")]
 public sealed class DpapiDbKeyProvider : IDbKeyProvider
 {
     private const string EncryptedPrefix = "enc:";
