@@ -18,9 +18,9 @@ public sealed partial class WarehouseItemDialog : ContentDialog
     public WarehouseItemDialog()
     {
         InitializeComponent();
-        // New lines default to the Day60 term counted from IslemTarihi.
-        TermCombo.SelectedIndex = (int)TermType.Day60;
-        BasisCombo.SelectedIndex = (int)VadeStartBasis.IslemTarihi;
+        // New lines default to the Gun60 term counted from FaturaTarihi.
+        TermCombo.SelectedIndex = (int)TermType.Gun60;
+        BasisCombo.SelectedIndex = (int)VadeStartBasis.FaturaTarihi;
     }
 
     /// <summary>

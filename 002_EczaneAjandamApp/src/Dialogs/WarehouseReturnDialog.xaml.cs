@@ -1,6 +1,6 @@
 /*
  * Records a return of medicines to the wholesaler. A new return defaults to today and
- * DepoHesabiniDusur. Editing chains to that constructor and then loads the stored values. GetInput
+ * EkstredenDusecek. Editing chains to that constructor and then loads the stored values. GetInput
  * turns the form back into a WarehouseReturnInput, using the same index-to-enum mapping for the
  * handling choice.
  */
@@ -19,7 +19,7 @@ public sealed partial class WarehouseReturnDialog : ContentDialog
     public WarehouseReturnDialog()
     {
         InitializeComponent();
-        HandlingCombo.SelectedIndex = (int)ReturnHandling.DepoHesabiniDusur;
+        HandlingCombo.SelectedIndex = (int)ReturnHandling.EkstredenDusecek;
         ReturnDateBox.Text = DateText.Today();
     }
 

@@ -4,7 +4,6 @@
  * saving failed. The desktop save always runs first, so the file is written even when no dialog
  * can be shown.
  */
-using EczaneAjandam.Core.Security;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;

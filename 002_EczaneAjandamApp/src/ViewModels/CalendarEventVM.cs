@@ -12,9 +12,9 @@ public sealed class CalendarEventVM
         Subtitle = e.Subtitle;
         (TypeText, AccentBrush) = e.Type switch
         {
-            Application.Calendar.CalendarEventType.Medicine => ("İlaç hatırlatma", Theme.Brush("BrandGreenBrush")),
+            Application.Calendar.CalendarEventType.Ilac => ("İlaç hatırlatma", Theme.Brush("BrandGreenBrush")),
             Application.Calendar.CalendarEventType.Sgk => ("SGK", Theme.Brush("AccentBlueBrush")),
-            Application.Calendar.CalendarEventType.WarehousePayment => ("Depo ödemesi", Theme.Brush("AccentOrangeBrush")),
+            Application.Calendar.CalendarEventType.Depo => ("Depo ödemesi", Theme.Brush("AccentOrangeBrush")),
             _ => ("Ajanda", Theme.Brush("TextMutedBrush"))
         };
     }

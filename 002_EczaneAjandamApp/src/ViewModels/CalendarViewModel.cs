@@ -33,7 +33,7 @@ public partial class CalendarViewModel(ICalendarService calendar, IClock clock) 
         // Hatırlatma ve takip dışındaki etkinlikler yalnız yönetici, SGK, depo ve rapor yetkisi olanlara gösterilir.
         if (App.CurrentUser is not null && !App.CurrentUser.IsAdmin
             && !App.CurrentUser.CanSgk && !App.CurrentUser.CanWarehouse && !App.CurrentUser.CanReports)
-            all = [.. all.Where(e => e.Type is CalendarEventType.Reminder or CalendarEventType.SuggestedFollowUp)];
+            all = [.. all.Where(e => e.Type is CalendarEventType.Ilac or CalendarEventType.Ajanda)];
 
         // Clearing first stops a reload from mixing old and new events in the index.
         _byDate.Clear();

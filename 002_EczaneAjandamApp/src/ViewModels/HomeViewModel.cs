@@ -47,7 +47,7 @@ public partial class HomeViewModel : ViewModelBase
     private readonly IWarehouseStatementService _warehouse;
 
     [ObservableProperty] private string title = "Eczane Ajandam";
-    [ObservableProperty] private DashboardSummary summary = new();
+    [ObservableProperty] private DashboardSummary summary = new(0, 0, 0, 0, 0, 0, 0);
 
     public ObservableCollection<HomeReminderVM> TodayReminders { get; } = [];
 

@@ -191,7 +191,7 @@ public partial class MedicineEditViewModel : ViewModelBase
         // Live preview uses the same domain service as the stored result so the screen
         // always matches what a save will actually produce.
         var overrideDays = int.TryParse(EarlyDaysText, out var e) ? e : (int?)null;
-        var p = _records.PreviewDates(IsReported, DateText.Parse(NormalEndText), overrideDays);
+        var p = _records.PreviewDates(IsReported, DateText.Parse(NormalEndText), overrideDays, null);
 
         if (p.FinalDueDate is null)
         {

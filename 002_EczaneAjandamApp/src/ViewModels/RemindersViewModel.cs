@@ -47,18 +47,18 @@ public partial class ReminderGroupVM : ObservableObject
             ? $"Son hatırlatma: {last:dd.MM.yyyy HH:mm}"
             : string.Empty;
 
-        // The worst status chooses both texts. Reminded gives a summary that counts only the due
-        // items and uses the same brushes as DueToday. Any status other than Reminded, Overdue or
-        // DueToday gets the upcoming badge.
-        SummaryText = group.WorstStatus == ReminderStatus.Reminded
+        // The worst status chooses both texts. Hatirlatildi gives a summary that counts only the due
+        // items and uses the same brushes as Bugun. Any status other than Hatirlatildi, Gecikti or
+        // Bugun gets the upcoming badge.
+        SummaryText = group.WorstStatus == ReminderStatus.Hatirlatildi
             ? $"{group.Due.Count} ilaç için hatırlatma yapıldı"
             : BuildSummary(group.Due.Count, group.Upcoming.Count);
 
         (BadgeText, BadgeForeground, BadgeBackground) = group.WorstStatus switch
         {
-            ReminderStatus.Reminded => ("HATIRLATILDI", Theme.Brush("StatusTodayBrush"), Theme.Brush("StatusTodayBgBrush")),
-            ReminderStatus.Overdue => ("GECİKMİŞ", Theme.Brush("StatusOverdueBrush"), Theme.Brush("StatusOverdueBgBrush")),
-            ReminderStatus.DueToday => ("BUGÜN", Theme.Brush("StatusTodayBrush"), Theme.Brush("StatusTodayBgBrush")),
+            ReminderStatus.Hatirlatildi => ("HATIRLATILDI", Theme.Brush("StatusTodayBrush"), Theme.Brush("StatusTodayBgBrush")),
+            ReminderStatus.Gecikti => ("GECİKMİŞ", Theme.Brush("StatusOverdueBrush"), Theme.Brush("StatusOverdueBgBrush")),
+            ReminderStatus.Bugun => ("BUGÜN", Theme.Brush("StatusTodayBrush"), Theme.Brush("StatusTodayBgBrush")),
             _ => ("YAKLAŞIYOR", Theme.Brush("StatusUpcomingBrush"), Theme.Brush("StatusUpcomingBgBrush"))
         };
     }

@@ -110,7 +110,7 @@ public partial class SgkViewModel : ViewModelBase
             SelectedGroupIndex = 0;
 
         // The filter is empty, so the totals below cover every invoice the service returns.
-        var list = await _invoices.ListAsync(new SgkInvoiceFilter());
+        var list = await _invoices.ListAsync(new SgkInvoiceFilter(null, null, null, null));
         Invoices.Clear();
         foreach (var i in list)
             Invoices.Add(i);
@@ -139,21 +139,21 @@ public partial class SgkViewModel : ViewModelBase
             return;
         }
 
-        // MonthEnd, DueDateOverride and KatilimPayiPaidDate are always null from this form.
+        // IssueDate, TermMonthsOverride and Note are always null from this form.
         var input = new SgkInvoiceInput(
             GroupId: Groups[SelectedGroupIndex].Id,
             Year: year,
             Month: MonthIndex + 1,
-            MonthEnd: null,
+            IssueDate: null,
             InvoiceNo: string.IsNullOrWhiteSpace(InvoiceNo) ? null : InvoiceNo.Trim(),
             Amount: MoneyText.Parse(AmountText),
-            Deduction: MoneyText.Parse(DeductionText),
-            DueDateOverride: null,
-            PaymentDate: DateText.Parse(PaymentDateText),
-            PaymentDateEnd: DateText.Parse(PaymentDateEndText),
+            DeductionAmount: MoneyText.Parse(DeductionText),
+            TermMonthsOverride: null,
+            UserDefinedDueDate: DateText.Parse(PaymentDateText),
+            UserDefinedDueDateEnd: DateText.Parse(PaymentDateEndText),
             KatilimPayiAmount: MoneyText.Parse(KatilimText),
-            KatilimPayiDate: DateText.Parse(KatilimDateText),
-            KatilimPayiPaidDate: null);
+            KatilimPayiPaymentDate: DateText.Parse(KatilimDateText),
+            Note: null);
 
         var result = await _invoices.CreateAsync(input);
         // On failure the typed values are left in place so the user can correct them.
@@ -201,7 +201,7 @@ public partial class SgkViewModel : ViewModelBase
             DueDatePreview = "";
             return;
         }
-        var due = _invoices.PreviewDueDate(year, MonthIndex + 1);
+        var due = _invoices.PreviewDueDate(year, MonthIndex + 1, null);
         // Formatted with the Turkish culture, so the month name matches the Months list.
         DueDatePreview = $"SGK'nın ödeyeceği tahmini tarih: {due.ToString("dd MMMM yyyy", Tr)} (varsayılan 3 ay). İsterseniz aşağıya tek gün veya aralık yazın.";
     }

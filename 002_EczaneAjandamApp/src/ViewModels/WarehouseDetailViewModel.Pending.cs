@@ -52,9 +52,9 @@ public sealed class PendingReturnVM
         if (!string.IsNullOrWhiteSpace(input.Description)) titleParts.Add(input.Description!);
         Title = string.Join("   —   ", titleParts);
 
-        // Any handling other than DeductFromStatement falls to the "Diğer" label, so new enum
+        // Any handling other than EkstredenDusecek falls to the "Diğer" label, so new enum
         // values would display that way.
-        Detail = input.Handling == ReturnHandling.DeductFromStatement
+        Detail = input.Handling == ReturnHandling.EkstredenDusecek
             ? $"{DateText.Format(input.ReturnDate)}   ·   Ekstreden düşecek"
             : $"{DateText.Format(input.ReturnDate)}   ·   Diğer (ayrıca tahsil edilecek)";
     }

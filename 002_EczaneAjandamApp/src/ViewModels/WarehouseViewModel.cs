@@ -75,7 +75,7 @@ public partial class WarehouseViewModel : ViewModelBase
         // Leaves an existing choice untouched on reload, so saving or deleting does not reset the
         // picked warehouse.
         if (SelectedWarehouseIndex < 0 && Warehouses.Count > 0) SelectedWarehouseIndex = 0;
-        var statements = await _statements.ListStatementsAsync();
+        var statements = await _statements.ListStatementsAsync(null, null);
         Statements.Clear();
         foreach (var statement in statements) Statements.Add(statement);
     }

@@ -224,7 +224,7 @@ public partial class WhatsAppComposeViewModel : ViewModelBase
         {
             // Records are marked only after a successful open. On failure nothing is stored and
             // staff see a hint instead.
-            await ApplyResultAsync(ReminderStatus.WhatsAppOpened);
+            await ApplyResultAsync(ReminderStatus.Hatirlatildi);
             InfoMessage = "WhatsApp açıldı ve kayıtlar 'Hatırlatıldı' olarak işaretlendi. İlaç yazdırıldıysa aşağıdan 'İlaçlar yazdırıldı' seçebilirsiniz.";
         }
         else
@@ -264,13 +264,13 @@ public partial class WhatsAppComposeViewModel : ViewModelBase
     /// </summary>
     private static string RelativeText(RelativeType t) => t switch
     {
-        RelativeType.Spouse => "Eşi",
-        RelativeType.Mother => "Annesi",
-        RelativeType.Father => "Babası",
-        RelativeType.Son => "Oğlu",
-        RelativeType.Daughter => "Kızı",
-        RelativeType.Sibling => "Kardeşi",
-        RelativeType.Caregiver => "Bakıcısı",
+        RelativeType.Esi => "Eşi",
+        RelativeType.Annesi => "Annesi",
+        RelativeType.Babasi => "Babası",
+        RelativeType.Oglu => "Oğlu",
+        RelativeType.Kizi => "Kızı",
+        RelativeType.Kardesi => "Kardeşi",
+        RelativeType.Bakicisi => "Bakıcısı",
         _ => "Yakını",
     };
 }

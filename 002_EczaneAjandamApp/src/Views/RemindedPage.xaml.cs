@@ -1,7 +1,7 @@
 /*
  * Code-behind for the list of patients who have already been reminded, with one ReminderGroupVM
  * per patient. Remind-again reopens the WhatsApp compose dialog for the group's earliest due date
- * and its due record ids. Marking as printed stores a Printed result through
+ * and its due record ids. Marking as printed stores an IlacYazdirildi result through
  * IReminderActionService inside its own DI scope. Both paths hand the printed record ids to the
  * shared RenewFlow and then reload the list, so groups that have been handled drop out.
  */
@@ -77,10 +77,10 @@ public sealed partial class RemindedPage : Page
         using (var scope = App.Services.CreateScope())
         {
             var svc = scope.ServiceProvider.GetRequiredService<EczaneAjandam.Application.WhatsApp.IReminderActionService>();
-            // The request carries the patient, all of the group's due record ids, the Printed
+            // The request carries the patient, all of the group's due record ids, the IlacYazdirildi
             // status and the primary phone; the remaining fields are null.
             await svc.ApplyResultAsync(new EczaneAjandam.Application.WhatsApp.ReminderActionRequest(
-                group.PatientId, group.DueRecordIds, EczaneAjandam.Domain.Enums.ReminderStatus.Printed,
+                group.PatientId, group.DueRecordIds, EczaneAjandam.Domain.Enums.ReminderStatus.IlacYazdirildi,
                 null, group.PrimaryPhone, null, null));
         }
 

@@ -78,6 +78,13 @@ public sealed partial class WarehouseStatementDetailPage : Page
         await ViewModel.UpdateStatementAsync(dialog.GetInput());
     }
 
+    private async void OnAddItem(object sender, RoutedEventArgs e)
+    {
+        var dialog = new WarehouseItemDialog { XamlRoot = this.XamlRoot };
+        if (await Helpers.DialogHelper.ShowSafeAsync(dialog) != ContentDialogResult.Primary) return;
+        await ViewModel.AddItemAsync(dialog.GetInput());
+    }
+
     private async void OnEditItem(object sender, RoutedEventArgs e)
     {
         if (sender is not FrameworkElement fe || fe.DataContext is not WarehouseStatementItem item) return;
