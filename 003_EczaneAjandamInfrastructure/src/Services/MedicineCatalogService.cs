@@ -1,6 +1,6 @@
 /*
  * The medicine catalogue: imported once from a "Barkod;IlacAdi" CSV file while it is empty, and
- * searched by name under Turkish casing (through NormalizedName) or by barcode.
+ * searched by name under Turkish casing (through NormalizedName, where I, İ, ı and i meet) or by barcode.
  */
 using System.Globalization;
 using EczaneAjandam.Application.Abstractions;
@@ -50,5 +50,5 @@ public sealed class MedicineCatalogService : IMedicineCatalogService
 
     public Task<int> CountAsync(CancellationToken ct = default) => _db.MedicineCatalogItems.CountAsync(ct);
 
-    private static string Normalize(string? text) => (text ?? string.Empty).Trim().ToUpper(Tr);
+    private static string Normalize(string? text) => (text ?? string.Empty).Trim().ToUpper(Tr).Replace('İ', 'I');
 }

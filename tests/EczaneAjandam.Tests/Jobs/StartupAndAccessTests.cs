@@ -125,6 +125,8 @@ public class StartupAndAccessTests
         Assert.Equal(imported, await catalog.CountAsync());
 
         Assert.Contains(await catalog.SearchAsync("glifor"), s => s.Name.StartsWith("GLİFOR"));
+        Assert.Contains(await catalog.SearchAsync("coraspin"), s => s.Name.StartsWith("CORASPIN"));
+        Assert.Contains(await catalog.SearchAsync("DELIX"), s => s.Name.StartsWith("DELİX"));
         var byBarcode = Assert.Single(await catalog.SearchAsync("8699000000011"));
         Assert.StartsWith("PAROL", byBarcode.Name);
         Assert.Equal(2, (await catalog.SearchAsync("MG", 2)).Count);
