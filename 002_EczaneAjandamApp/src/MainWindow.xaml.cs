@@ -27,6 +27,7 @@ public sealed partial class MainWindow : Window
     /// checks for null first.
     /// </summary>
     private Microsoft.UI.Dispatching.DispatcherQueueTimer? _lockTimer;
+    private NavigationViewItem? _selectedNavItem;
     private Microsoft.UI.Dispatching.DispatcherQueueTimer? _licenseTimer;
     /// <summary>
     /// Starts as the day the window was created, so the watcher does nothing until midnight passes;
@@ -381,7 +382,19 @@ public sealed partial class MainWindow : Window
         // null.
         var title = item.Content?.ToString() ?? tag;
         sender.Header = title;
+        _selectedNavItem = item;
         _navigation.NavigateTo(tag, title);
+    }
+
+    private void NavView_ItemInvoked(NavigationView sender, NavigationViewItemInvokedEventArgs args)
+    {
+        // Clicking the item that is already selected raises no SelectionChanged (pages opened from
+        // Home leave the selection as it was), so it navigates here. A new selection raises this
+        // event before SelectionChanged, while _selectedNavItem still holds the previous item.
+        if (args.InvokedItemContainer is NavigationViewItem { Tag: string tag } item && ReferenceEquals(item, _selectedNavItem))
+        {
+            _navigation.NavigateTo(tag, item.Content?.ToString() ?? tag);
+        }
     }
 
     private async Task SetupAutoLockAsync()
