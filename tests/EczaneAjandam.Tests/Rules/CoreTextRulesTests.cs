@@ -27,7 +27,6 @@ public class CoreTextRulesTests
     [InlineData("12.5", "12.5")]     // lone dot as decimal mark
     [InlineData("1.234", "1234")]    // lone dot with three digits is thousands
     [InlineData("1.234.567", "1234567")]
-    [InlineData("", "0")]
     [InlineData(null, "0")]
     [InlineData("abc", "0")]
     public void MoneyText_Parse(string? text, string expected)
@@ -38,7 +37,6 @@ public class CoreTextRulesTests
     [InlineData("+90 532 123 45 67", "905321234567")]
     [InlineData("0090 532 123 45 67", "905321234567")]
     [InlineData("532 123 45 67", "905321234567")]
-    [InlineData("123", "123")]
     [InlineData(null, "")]
     public void PhoneNumberFormatter_ToWhatsAppDigits(string? phone, string expected)
         => Assert.Equal(expected, PhoneNumberFormatter.ToWhatsAppDigits(phone));

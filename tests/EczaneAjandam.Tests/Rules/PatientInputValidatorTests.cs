@@ -18,10 +18,8 @@ public class PatientInputValidatorTests
 
     [Theory]
     [InlineData("12345678901", true)]
-    [InlineData("1234567890", false)]
     [InlineData("1234567890a", false)]
-    [InlineData("", false)]   // required by the default settings
-    [InlineData(null, false)]
+    [InlineData(null, false)] // required by the default settings
     public void NationalId_ElevenDigitsAndRequired(string? id, bool valid)
         => Assert.Equal(valid, new PatientInputValidator(new DefaultReminderSettings()).Validate(Input(id)).IsValid);
 

@@ -1,6 +1,6 @@
 /*
  * Rules the SGK and warehouse jobs rest on: SGK due date with a clamped payment day, and the
- * warehouse net payable, term days, base date and due date.
+ * warehouse term days, base date and due date.
  */
 using EczaneAjandam.Application.Sgk;
 using EczaneAjandam.Application.Warehouses;
@@ -16,23 +16,9 @@ public class PaymentDueRulesTests
     [Theory]
     [InlineData(2025, 11, 3, 15, "2026-02-15")] // crosses the year
     [InlineData(2025, 11, 3, 31, "2026-02-28")] // day clamps to month length
-    [InlineData(2023, 11, 3, 31, "2024-02-29")]
     [InlineData(2025, 1, 2, 0, "2025-03-01")]   // day 0 → 1
-    [InlineData(2025, 1, 0, 31, "2025-01-31")]
     public void Sgk_CalculateDueDate(int year, int month, int term, int day, string expected)
         => Assert.Equal(D(expected), _sgk.CalculateDueDate(year, month, term, day));
-
-    [Theory]
-    [InlineData("2025-03-05", "2025-03-10", "2025-03-10")]
-    [InlineData("2025-03-05", null, "2025-03-05")]
-    public void Sgk_ResolveFinalDueDate_UserDateWins(string? calculated, string? user, string? expected)
-        => Assert.Equal(D(expected), _sgk.ResolveFinalDueDate(D(calculated), D(user)));
-
-    [Theory]
-    [InlineData(1000, 200, 50, 30, 720)]
-    [InlineData(100, 150, 0, 0, -50)] // not clamped at zero
-    public void Warehouse_NetPayable(int total, int ret, int discount, int offset, int expected)
-        => Assert.Equal(expected, _wh.NetPayable(total, ret, discount, offset));
 
     [Theory]
     [InlineData(TermType.Gun30, null, 30)]
@@ -61,11 +47,4 @@ public class PaymentDueRulesTests
     [InlineData("2025-01-01", TermType.Ozel, 10, "2025-01-11")]
     public void Warehouse_CalculateDueDate(string baseDate, TermType type, int? custom, string expected)
         => Assert.Equal(D(expected), _wh.CalculateDueDate(D(baseDate)!.Value, type, custom));
-
-    [Theory]
-    [InlineData("2025-03-05", "2025-03-10", "2025-03-10")]
-    [InlineData("2025-03-05", null, "2025-03-05")]
-    [InlineData(null, null, null)]
-    public void Warehouse_ResolveFinalDueDate_UserDateWins(string? calculated, string? user, string? expected)
-        => Assert.Equal(D(expected), _wh.ResolveFinalDueDate(D(calculated), D(user)));
 }

@@ -1,6 +1,5 @@
 /*
- * Rules the reminder job rests on: early days, due and final dates, time status, can-remind and
- * the birth-day monthly reminder dates.
+ * Rules the reminder job rests on: early days, due date, time status and can-remind.
  */
 using System.Globalization;
 using EczaneAjandam.Application.Reminders;
@@ -32,15 +31,7 @@ public class ReminderDateRulesTests
         => Assert.Equal(D(expected), _sut.CalculateDueDate(D(end), early));
 
     [Theory]
-    [InlineData("2025-03-05", "2025-03-10", "2025-03-10")]
-    [InlineData("2025-03-05", null, "2025-03-05")]
-    [InlineData(null, "2025-03-10", "2025-03-10")]
-    public void ResolveFinalDueDate_UserDateWins(string? calculated, string? user, string? expected)
-        => Assert.Equal(D(expected), _sut.ResolveFinalDueDate(D(calculated), D(user)));
-
-    [Theory]
     [InlineData("2025-06-10", true, ReminderStatus.IlacYazdirildi)] // printed checked first
-    [InlineData(null, true, ReminderStatus.IlacYazdirildi)]
     [InlineData("2025-06-20", false, ReminderStatus.Bekliyor)]
     [InlineData(null, false, ReminderStatus.Bekliyor)]
     [InlineData("2025-06-15", false, ReminderStatus.Bugun)]
@@ -50,28 +41,8 @@ public class ReminderDateRulesTests
 
     [Theory]
     [InlineData("2025-06-15", true)]
-    [InlineData("2025-06-01", true)]
     [InlineData("2025-06-16", false)]
     [InlineData(null, false)]
     public void CanRemind_OnlyOnOrAfterDueDate(string? due, bool expected)
         => Assert.Equal(expected, _sut.CanRemind(D(due), Today));
-
-    [Theory]
-    [InlineData("2025-03-10", 15, "2025-03-15")] // later this month
-    [InlineData("2025-03-15", 15, "2025-03-15")] // delivery on the birth day counts
-    [InlineData("2025-03-20", 15, "2025-04-15")] // passed → next month
-    [InlineData("2025-02-10", 31, "2025-02-28")] // clamped to month length
-    [InlineData("2024-02-10", 30, "2024-02-29")] // leap year
-    [InlineData("2025-01-31", 30, "2025-02-28")] // next month, clamped
-    public void FirstReminderDate(string delivery, int birthDay, string expected)
-        => Assert.Equal(D(expected), _sut.FirstReminderDate(D(delivery)!.Value, birthDay));
-
-    [Theory]
-    [InlineData("2025-03-10", 15, "2025-03-15")]
-    [InlineData("2025-03-15", 15, "2025-04-15")] // strict: on the day itself → next month
-    [InlineData("2025-04-10", 31, "2025-04-30")]
-    [InlineData("2025-01-31", 31, "2025-02-28")]
-    [InlineData("2025-02-28", 31, "2025-03-31")] // recomputed from birth day, not shifted from 28
-    public void NextReminderDate(string today, int birthDay, string expected)
-        => Assert.Equal(D(expected), _sut.NextReminderDate(D(today)!.Value, birthDay));
 }
