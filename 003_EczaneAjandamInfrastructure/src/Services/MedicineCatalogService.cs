@@ -1,6 +1,7 @@
 /*
  * The medicine catalogue: imported once from a "Barkod;IlacAdi" CSV file while it is empty, and
- * searched by name under Turkish casing (through NormalizedName, where I, İ, ı and i meet) or by barcode.
+ * searched by name under Turkish casing (through NormalizedName, where I, İ, ı and i meet) or
+ * by barcode.
  */
 using System.Globalization;
 using EczaneAjandam.Application.Abstractions;
