@@ -30,6 +30,7 @@ public sealed class BackupService : IBackupService
 
     public async Task<Result<string>> CreateBackupAsync(string? targetFolder = null, CancellationToken ct = default)
     {
+        string? temp = null;
         try
         {
             AppPaths.EnsureCreated();
@@ -43,7 +44,7 @@ public sealed class BackupService : IBackupService
             // Checkpointing first moves pending WAL pages into the main file so the copy holds
             // recent writes. A failed checkpoint is ignored and the copy still proceeds.
             TryCheckpoint();
-            string temp = Path.Combine(Path.GetTempPath(), $"eajz_{Guid.NewGuid():N}.db");
+            temp = Path.Combine(Path.GetTempPath(), $"eajz_{Guid.NewGuid():N}.db");
             // Hashing and zipping the same copy, rather than the live file, keeps the hash and the
             // archived bytes identical.
             File.Copy(AppPaths.DatabasePath, temp, true);
@@ -64,7 +65,6 @@ public sealed class BackupService : IBackupService
                 await w.WriteAsync($"{{\"version\":1,\"createdAt\":\"{DateTime.Now:O}\",\"sha256\":\"{sha}\"}}");
             }
 
-            File.Delete(temp);
             await SetLastBackupAsync(ct);
             return Result.Basarili(path);
         }
@@ -72,16 +72,21 @@ public sealed class BackupService : IBackupService
         {
             return Result.Basarisiz<string>(Error.Genel("Yedek alınamadı: " + ex.Message));
         }
+        finally
+        {
+            // The temp copy goes whether the zip was written or not.
+            if (temp is not null) File.Delete(temp);
+        }
     }
 
     public async Task<Result> RestoreBackupAsync(string backupFilePath, CancellationToken ct = default)
     {
+        string? temp = null;
         try
         {
             if (!File.Exists(backupFilePath))
                 return Result.Basarisiz(Error.Bulunamadi("Yedek dosyası bulunamadı."));
 
-            string temp;
             using (var zip = ZipFile.OpenRead(backupFilePath))
             {
                 var dbEntry = zip.GetEntry("database.db");
@@ -105,7 +110,6 @@ public sealed class BackupService : IBackupService
                         // text may hold either case.
                         if (!string.Equals(actual, expected, StringComparison.OrdinalIgnoreCase))
                         {
-                            File.Delete(temp);
                             return Result.Basarisiz(Error.Genel("Yedek dosyası bozuk (sağlama uyuşmadı)."));
                         }
                     }
@@ -113,18 +117,24 @@ public sealed class BackupService : IBackupService
             }
 
             // Geri dönüş ağı: bulunduğu durumun yedeği [Spec §6.5].
-            await CreateBackupAsync(Path.Combine(AppPaths.BackupsFolder, "geri-yukleme-oncesi"), ct);
+            var safety = await CreateBackupAsync(Path.Combine(AppPaths.BackupsFolder, "geri-yukleme-oncesi"), ct);
 
-            // The safety backup's result is not examined, so the restore continues either way.
+            // Without a safety backup the current database is not overwritten.
+            if (safety.IsFailure)
+                return Result.Basarisiz(Error.Genel("Geri yükleme başarısız: " + safety.Error.Message));
             // Clearing the pools releases pooled connections before the file is overwritten.
             SqliteConnection.ClearAllPools();
             File.Copy(temp, AppPaths.DatabasePath, true);
-            File.Delete(temp);
             return Result.Basarili();
         }
         catch (Exception ex)
         {
             return Result.Basarisiz(Error.Genel("Geri yükleme başarısız: " + ex.Message));
+        }
+        finally
+        {
+            // The extracted copy goes on every path, a refused or failed restore included.
+            if (temp is not null) File.Delete(temp);
         }
     }
 

@@ -37,7 +37,8 @@ public sealed class CalendarService : ICalendarService
                 && m.FinalDueDate != null
                 && m.FinalDueDate >= from
                 && m.FinalDueDate <= to
-                && m.ReminderStatus != ReminderStatus.IlacYazdirildi) // tamamlandi haric
+                && m.ReminderStatus != ReminderStatus.IlacYazdirildi
+                && m.ReminderStatus != ReminderStatus.IptalEdildi) // tamamlandi / iptal edilmis haric
             .ToListAsync(ct);
 
         // Records whose Patient did not load are dropped here, after the query, so

@@ -95,9 +95,9 @@ public sealed class PatientService : IPatientService
 
         // ApplyCore copies only the scalar fields; the collections are rebuilt separately.
         ApplyCore(patient, input);
-        // Removals and field changes are committed here, before the replacements are added. The
-        // later save is separate, so a failure there leaves the patient saved without contacts or
-        // relatives.
+        // Removals and field changes are saved here, before the replacements are added. Both saves
+        // run in one transaction, so a failure in the later one keeps the old contacts and relatives.
+        await using var transaction = await _db.Database.BeginTransactionAsync(ct);
         await _db.SaveChangesAsync(ct);
 
         var yeniTelefonlar = BuildContacts(input, patient.Id);
@@ -119,6 +119,7 @@ public sealed class PatientService : IPatientService
             await _db.SaveChangesAsync(ct);
         }
 
+        await transaction.CommitAsync(ct);
         return Result.Basarili();
     }
 

@@ -104,6 +104,9 @@ public sealed class UserService : IUserService
     {
         var user = await _db.ApplicationUsers.FirstOrDefaultAsync(u => u.Id == id, ct);
         if (user is null) return Result.Basarisiz(Error.Bulunamadi("Kullanıcı bulunamadı."));
+        // The last administrator keeps the admin flag, as it is kept on delete.
+        if (user.IsAdmin && !input.IsAdmin && await _db.ApplicationUsers.CountAsync(u => u.IsAdmin, ct) <= 1)
+            return Result.Basarisiz(Error.Genel("Son yöneticinin yönetici yetkisi kaldırılamaz."));
         // A blank name keeps the existing one, while the role and flags are always overwritten.
         user.DisplayName = string.IsNullOrWhiteSpace(input.DisplayName) ? user.DisplayName : input.DisplayName.Trim();
         user.Role = input.IsAdmin ? "Yönetici" : "Çalışan";

@@ -47,6 +47,10 @@ public class OfficeJobsTests
             Gender.Kadin, null, [new PatientContactInput(null, "0532 123 45 67", null, true, true)], []));
         await host.Get<IMedicineRecordService>().AddAsync(patient.Value, new MedicineRecordInput(
             "Parol", "2X1", Today, null, null, 1, null, null, null, false, null, null, day, true));
+        var cancelled = await host.Get<IMedicineRecordService>().AddAsync(patient.Value, new MedicineRecordInput(
+            "Coraspin", "1X1", Today, null, null, 1, null, null, null, false, null, null, day, true));
+        await host.Get<IReminderActionService>().ApplyResultAsync(new ReminderActionRequest(
+            patient.Value, [cancelled.Value], ReminderStatus.IptalEdildi, "Ayşe", "05321234567", "", "Coraspin"));
         await InvoiceAsync(host, 1000, 0, day);
         var paid = await InvoiceAsync(host, 500, 0, day.AddDays(1));
         await host.Get<ISgkInvoiceService>().AddPaymentAsync(paid, new SgkPaymentInput(500, Today, null));
@@ -185,6 +189,8 @@ public class OfficeJobsTests
         Assert.Equal(("Mehmet Kaya", "Çalışan", false, false, false, true, true),
             (u.DisplayName, u.Role, u.IsAdmin, u.CanPatients, u.CanSgk, u.CanWarehouse, u.CanReports));
         Assert.True((await users.DeleteAsync(admin)).IsFailure);
+        Assert.True((await users.UpdatePermissionsAsync(admin, new UserInput("Ayşe", false, true, true, true, true))).IsFailure);
+        Assert.True((await users.ListAsync()).Single(x => x.Id == admin).IsAdmin);
 
         await users.UpdatePermissionsAsync(clerk, new UserInput("", true, false, false, false, false));
         u = (await users.ListAsync()).Single(x => x.Id == clerk);

@@ -157,6 +157,14 @@ public class StartupAndAccessTests
             stream.WriteByte(0x5A);
         }
         Assert.True((await host.Get<IBackupService>().RestoreBackupAsync(corrupted)).IsFailure);
+
+        // With no safety backup possible (a file stands where its folder goes), the data is kept.
+        await users.CreateAsync(new UserInput("Mehmet", false, true, false, false, false), "parola456");
+        var safetyFolder = Path.Combine(host.DataFolder, "backups", "geri-yukleme-oncesi");
+        Directory.Delete(safetyFolder, true);
+        File.WriteAllText(safetyFolder, "");
+        Assert.True((await host.Get<IBackupService>().RestoreBackupAsync(backup.Value)).IsFailure);
+        Assert.Equal(2, (await host.Get<IUserService>().ListAsync()).Count);
     }
 
     [Fact]
