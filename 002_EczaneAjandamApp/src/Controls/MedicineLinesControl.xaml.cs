@@ -128,7 +128,13 @@ public sealed partial class MedicineLinesControl : UserControl
         // 15 results returns.
         using var scope = App.Services.CreateScope();
         var catalog = scope.ServiceProvider.GetRequiredService<IMedicineCatalogService>();
-        sender.ItemsSource = await catalog.SearchAsync(query, 15);
+        var suggestions = await catalog.SearchAsync(query, 15);
+        // Text changed while the search ran (later typing, or the reset after adding a line) makes
+        // these suggestions stale.
+        if (sender.Text?.Trim() == query)
+        {
+            sender.ItemsSource = suggestions;
+        }
     }
 
     private void OnMedicineChosen(

@@ -54,8 +54,17 @@ public sealed partial class MedicineEditDialog : ContentDialog
             return;
         }
 
-        var suggestions = await ViewModel.SearchCatalogAsync(text);
-        sender.ItemsSource = suggestions;
+        try
+        {
+            var suggestions = await ViewModel.SearchCatalogAsync(text);
+            // Suggestions of a text that has changed meanwhile are stale.
+            if (sender.Text?.Trim() == text)
+                sender.ItemsSource = suggestions;
+        }
+        catch (Exception ex)
+        {
+            Serilog.Log.Error(ex, "İlaç kataloğu aranamadı.");
+        }
     }
 
     private void OnSuggestionChosen(AutoSuggestBox sender, AutoSuggestBoxSuggestionChosenEventArgs args)

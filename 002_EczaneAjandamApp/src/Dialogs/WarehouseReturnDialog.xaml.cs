@@ -39,8 +39,8 @@ public sealed partial class WarehouseReturnDialog : ContentDialog
 
     public WarehouseReturnInput GetInput()
     {
-        // Only fully empty text becomes null. Any other text is trimmed.
-        var invoiceNo = InvoiceNoBox.Text is { Length: > 0 } inv ? inv.Trim() : null;
+        // Blank text becomes null. Any other text is trimmed.
+        var invoiceNo = string.IsNullOrWhiteSpace(InvoiceNoBox.Text) ? null : InvoiceNoBox.Text.Trim();
         var description = Medicines.Summary;
         var quantity = Medicines.TotalQuantity;
         var amount = MoneyText.Parse(AmountBox.Text);
