@@ -1,39 +1,25 @@
 /*
- * Computes monthly reminder dates that fall on a patient's birth day, moved to the last day in
- * shorter months.
+ * Declares the reminder date rules as a chain, where each result's type matches the next call's
+ * parameter. First pick the early-day count from the reported flag, an optional override and two
+ * defaults. Next derive a due date from the normal end date and that count, then settle the final
+ * date between the calculated and user-defined ones. Finally turn that date, today and the printed
+ * flag into a ReminderStatus and a can-remind answer.
  */
+using EczaneAjandam.Domain.Enums;
+
 namespace EczaneAjandam.Application.Reminders;
 
+/// <summary>
+/// Tarih hesaplama. Görünüm/DB'den bağımsız saf mantık.
+/// </summary>
 public partial interface IDateCalculationService
 {
-    DateOnly FirstReminderDate(DateOnly deliveryDate, int birthDay);
-    DateOnly NextReminderDate(DateOnly todayDate, int birthDay);
-}
-
-public sealed partial class DateCalculationService : IDateCalculationService
-{
-    public DateOnly FirstReminderDate(DateOnly deliveryDate, int birthDay)
-    {
-        var candidate = DateForMonth(deliveryDate.Year, deliveryDate.Month, birthDay);
-        // A delivery on the birth day counts; e.g. birth day 15 with delivery on the 20th gives
-        // the 15th of next month.
-        return candidate >= deliveryDate
-            ? candidate
-            : DateForMonth(deliveryDate.Year, deliveryDate.Month, birthDay).AddMonths(1);
-    }
-
-    public DateOnly NextReminderDate(DateOnly todayDate, int birthDay)
-    {
-        var thisMonth = DateForMonth(todayDate.Year, todayDate.Month, birthDay);
-        var nextMonth = todayDate.AddMonths(1);
-        // The check is strict, so on the birth day itself next month is used, and its day is
-        // recomputed from birthDay rather than shifted from a clamped date.
-        return thisMonth > todayDate ? thisMonth : DateForMonth(nextMonth.Year, nextMonth.Month, birthDay);
-    }
-
+    int ResolveEarlyDays(bool isReported, int? earlyDaysOverride, int reportedDefault, int nonReportedDefault);
     /// <summary>
-    /// Clamps the day to the month's length, e.g. birth day 31 in April gives 30 April.
+    /// The return is nullable, like the input, so a missing normal end date can leave no due date.
     /// </summary>
-    private static DateOnly DateForMonth(int year, int month, int birthDay)
-        => new(year, month, Math.Min(birthDay, DateTime.DaysInMonth(year, month)));
+    DateOnly? CalculateDueDate(DateOnly? normalEndDate, int earlyDays);
+    DateOnly? ResolveFinalDueDate(DateOnly? calculated, DateOnly? userDefined);
+    ReminderStatus DeriveTimeStatus(DateOnly? finalDueDate, DateOnly today, bool printed);
+    bool CanRemind(DateOnly? finalDueDate, DateOnly today);
 }
