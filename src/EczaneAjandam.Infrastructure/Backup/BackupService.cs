@@ -17,7 +17,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace EczaneAjandam.Infrastructure.Backup;
 /// <summary>
-/// Yedek/geri yükleme (Task 2.1) [Spec §6.5].
+/// Yedek/geri yükleme.
 /// WAL checkpoint + tek dosyalı zip + sağlama meta verisi; geri yüklemeden önce
 /// mevcut durum otomatik yedeklenir.
 /// </summary>
@@ -116,7 +116,7 @@ public sealed class BackupService : IBackupService
                 }
             }
 
-            // Geri dönüş ağı: bulunduğu durumun yedeği [Spec §6.5].
+            // Geri dönüş ağı: bulunduğu durumun yedeği.
             var safety = await CreateBackupAsync(Path.Combine(AppPaths.BackupsFolder, "geri-yukleme-oncesi"), ct);
 
             // Without a safety backup the current database is not overwritten.

@@ -5,7 +5,7 @@ using EczaneAjandam.Application.Abstractions;
 
 namespace EczaneAjandam.Infrastructure.Common;
 
-/// <summary>Gerçek zaman; testte sahte saatle değiştirilebilir [Spec §7.3].</summary>
+/// <summary>Gerçek zaman; testte sahte saatle değiştirilebilir.</summary>
 public sealed class SystemClock : IClock
 {
     public DateTime Now => DateTime.Now;

@@ -10,7 +10,7 @@ using EczaneAjandam.Application.Licensing;
 namespace EczaneAjandam.Infrastructure.Licensing;
 
 /// <summary>
-/// 14 günlük deneme süresi ([Spec: ürün kuralları]). Tarihler ilk çalışmayla
+/// 14 günlük deneme süresi. Tarihler ilk çalışmayla
 /// yazılır; bir sonraki çalıştırmada eksilirse süre "dolmuş" kabul edilir
 /// (sistem saati geri alınarak demo uzatılamaz).
 /// </summary>

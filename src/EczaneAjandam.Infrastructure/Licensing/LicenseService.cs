@@ -14,7 +14,7 @@ using Serilog;
 namespace EczaneAjandam.Infrastructure.Licensing;
 
 /// <summary>
-/// Lisans etkinleştirme ve doğrulama (Task 1.4). Anahtar, cihaz koduna bağlı
+/// Lisans etkinleştirme ve doğrulama. Anahtar, cihaz koduna bağlı
 /// ECDSA P-256 imzalıdır; cihazda şifreli saklanır (<see cref="LicenseStore"/>).
 /// </summary>
 [System.Runtime.Versioning.SupportedOSPlatform("windows")]

@@ -12,7 +12,7 @@ using Serilog;
 
 namespace EczaneAjandam.Infrastructure.Licensing;
 /// <summary>
-/// Lisans anahtarı ve demo tarihi kaydı (Task 1.4). Değerler DPAPI (CurrentUser)
+/// Lisans anahtarı ve demo tarihi kaydı. Değerler DPAPI (CurrentUser)
 /// ve makineye bağlı entropi ile şifrelenip dosyaya yazılır
 /// (%LOCALAPPDATA%\EczaneAjandam\lisans.dat): yalnızca aynı cihaz ve kullanıcı
 /// oturumu çözebilir. Eski HKCU kayıtları (düz) geriye dönük okunur.

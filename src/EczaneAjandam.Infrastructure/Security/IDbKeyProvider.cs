@@ -4,7 +4,7 @@
 namespace EczaneAjandam.Infrastructure.Security;
 
 /// <summary>
-/// Veritabanı anahtarı sağlayıcı (Task 2.2). Anahtar yoksa ilk kez üretilir.
+/// Veritabanı anahtarı sağlayıcı. Anahtar yoksa ilk kez üretilir.
 /// </summary>
 public interface IDbKeyProvider
 {
