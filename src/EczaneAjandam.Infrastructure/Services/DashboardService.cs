@@ -43,7 +43,7 @@ public sealed class DashboardService : IDashboardService
 
         // Counts distinct patients, not records, so a patient with two medicines due today counts
         // once.
-        var activeReminders = await meds.Where(m => m.FinalDueDate == today).Select(m => m.PatientId).Distinct().CountAsync(ct);
+        var todayReminders = await meds.Where(m => m.FinalDueDate == today).Select(m => m.PatientId).Distinct().CountAsync(ct);
         var overdue = await meds.Where(m => m.FinalDueDate < today).Select(m => m.PatientId).Distinct().CountAsync(ct);
         // Today is left out here because it is already counted above; weekEnd itself is included.
         var upcomingWeek = await meds.Where(m => m.FinalDueDate > today && m.FinalDueDate <= weekEnd)
@@ -60,7 +60,7 @@ public sealed class DashboardService : IDashboardService
             .SumAsync(i => i.RemainingAmount, ct);
 
         // No month limit applies here: every open invoice due before today is summed.
-        var monthOverdue = await invoices
+        var overdueSgk = await invoices
             .Where(i => i.FinalDueDate < today)
             .SumAsync(i => i.RemainingAmount, ct);
 
@@ -77,8 +77,8 @@ public sealed class DashboardService : IDashboardService
         // The arguments are positional and several share a type, so swapping two of them would
         // still compile.
         return new DashboardSummary(
-            activeReminders, overdue, upcomingWeek,
+            todayReminders, overdue, upcomingWeek,
             monthToCollect, monthWarehouse,
-            monthOverdue, overdueWarehouse);
+            overdueSgk, overdueWarehouse);
     }
 }

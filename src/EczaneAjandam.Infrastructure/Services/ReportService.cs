@@ -282,7 +282,7 @@ public sealed class ReportService : IReportService
             .ToListAsync(ct);
 
         // Biten: son ödeme tarihi bugün veya geçmiş. Bitiş tarihi normal bitiş, yoksa son ödeme; artan sırayla.
-        var finishedAll = records.Select(m =>
+        var allRows = records.Select(m =>
         {
             // The end date prefers NormalEndDate and falls back to FinalDueDate. The difference is
             // end minus today in days: an end date 3 days ahead gives 3, yesterday gives -1. A
@@ -300,11 +300,11 @@ public sealed class ReportService : IReportService
 
         // OrderBy is a stable sort, so records with the same end date keep the order the query
         // returned them in.
-        var finished = finishedAll.Where(x => x.isFinished).OrderBy(x => x.sortKey).Select(x => x.row).ToList();
+        var finished = allRows.Where(x => x.isFinished).OrderBy(x => x.sortKey).Select(x => x.row).ToList();
         // When ongoing medicines are not requested, this is an empty list rather than null, so the
         // renderer can read Count without a null check.
         var ongoing = includeOngoing
-            ? finishedAll.Where(x => !x.isFinished).OrderBy(x => x.sortKey).Select(x => x.row).ToList()
+            ? allRows.Where(x => !x.isFinished).OrderBy(x => x.sortKey).Select(x => x.row).ToList()
             : new List<PatientMedicineListRow>();
 
         return new PatientMedicineListReport(pharmacyName, patient?.FullName ?? "-", today, includeOngoing, finished, ongoing);

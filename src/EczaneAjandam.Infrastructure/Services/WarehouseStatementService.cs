@@ -100,24 +100,24 @@ public sealed class WarehouseStatementService : IWarehouseStatementService
         // clock.
         var statementDate = statement?.StatementDate ?? item.BaseDate ?? DateOnly.FromDateTime(DateTime.Now);
         var baseDate = _calc.ResolveBaseDate(input.VadeStartBasis, statementDate, input.ManualBaseDate);
-        var calc = _calc.CalculateDueDate(baseDate, input.TermType, input.CustomTermDays);
+        var calcDue = _calc.CalculateDueDate(baseDate, input.TermType, input.CustomTermDays);
         item.InvoiceNo = input.InvoiceNo; item.Description = input.Description;
         // A quantity of zero or less is stored as 1, the same rule used when adding items and
         // returns.
         item.Quantity = input.Quantity <= 0 ? 1 : input.Quantity; item.ItemAmount = input.ItemAmount;
         item.TermType = input.TermType; item.CustomTermDays = input.CustomTermDays;
         item.VadeStartBasis = input.VadeStartBasis; item.ManualBaseDate = input.ManualBaseDate;
-        item.BaseDate = baseDate; item.CalculatedDueDate = calc;
+        item.BaseDate = baseDate; item.CalculatedDueDate = calcDue;
         item.UserDefinedDueDate = input.UserDefinedDueDate;
-        item.FinalDueDate = _calc.ResolveFinalDueDate(calc, input.UserDefinedDueDate);
+        item.FinalDueDate = _calc.ResolveFinalDueDate(calcDue, input.UserDefinedDueDate);
         // The end date is copied straight from input and never passes through the calculation
         // service.
         item.FinalDueDateEnd = input.UserDefinedDueDateEnd;
         // PaidAmount is summed again from stored payments, so lowering ItemAmount keeps the totals
         // consistent. For example, cutting 500 to 300 with 350 paid gives a remaining amount of
         // -50, and status becomes TamamiOdendi because 350 >= 300.
-        var paidSum = await _db.WarehousePayments.Where(p => p.ItemId == itemId).ToListAsync(ct);
-        item.PaidAmount = paidSum.Sum(p => p.Amount);
+        var payments = await _db.WarehousePayments.Where(p => p.ItemId == itemId).ToListAsync(ct);
+        item.PaidAmount = payments.Sum(p => p.Amount);
         item.RemainingAmount = item.ItemAmount - item.PaidAmount;
         item.Status = DeriveItemStatus(item.PaidAmount, item.ItemAmount, item.FinalDueDate);
         await _db.SaveChangesAsync(ct);
