@@ -259,16 +259,16 @@ public partial class App : Microsoft.UI.Xaml.Application
         {
             using var scope = Services!.CreateScope();
             var dash = scope.ServiceProvider.GetRequiredService<IDashboardService>();
-            var n = await dash.GetAsync();
+            var summary = await dash.GetAsync();
             // The toast is skipped only when all four figures are zero.
-            if (n.TodayReminders == 0 && n.OverdueReminders == 0 &&
-                n.OverdueSgk == 0 && n.OverdueWarehouse == 0)
+            if (summary.TodayReminders == 0 && summary.OverdueReminders == 0 &&
+                summary.OverdueSgk == 0 && summary.OverdueWarehouse == 0)
                 return;
 
             // Adds the two overdue amounts, e.g. 1500 social-security plus 2500 warehouse gives
             // 4000, while the reminder figures in the text are counts.
-            var totalOverdue = n.OverdueSgk + n.OverdueWarehouse;
-            var text = $"Bugün {n.TodayReminders} hatırlatma, {n.OverdueReminders} geciken. " +
+            var totalOverdue = summary.OverdueSgk + summary.OverdueWarehouse;
+            var text = $"Bugün {summary.TodayReminders} hatırlatma, {summary.OverdueReminders} geciken. " +
                        $"Gecikmiş ödeme (SGK+depo): {totalOverdue:N0} ₺.";
 
             scope.ServiceProvider.GetRequiredService<INotificationService>()

@@ -261,9 +261,9 @@ public sealed partial class LockWindow : Window
         }
 
         // "Beni hatırla" işaretliyse bir sonraki açılışta bu kullanıcı seçili gelir.
-        var securityFactory = scope.ServiceProvider.GetRequiredService<ISecurityService>();
+        var securityService = scope.ServiceProvider.GetRequiredService<ISecurityService>();
         // Passing null when the box is unticked clears any previously remembered user.
-        await securityFactory.SetRememberedUserAsync(RememberBox.IsChecked == true ? authenticated.Id : null);
+        await securityService.SetRememberedUserAsync(RememberBox.IsChecked == true ? authenticated.Id : null);
 
         App.CurrentUser = authenticated;
         Unlocked?.Invoke();

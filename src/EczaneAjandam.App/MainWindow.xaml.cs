@@ -209,8 +209,8 @@ public sealed partial class MainWindow : Window
             // The scope, and the update service resolved from it, is disposed when the method
             // ends, after the await completes.
             using var scope = App.Services.CreateScope();
-            var guncelleme = scope.ServiceProvider.GetRequiredService<EczaneAjandam.Application.Updates.IUpdateService>();
-            var info = await guncelleme.CheckAsync();
+            var guncellemeServisi = scope.ServiceProvider.GetRequiredService<EczaneAjandam.Application.Updates.IUpdateService>();
+            var info = await guncellemeServisi.CheckAsync();
             // A null result or no newer version leaves the banner in its current state.
             if (info is null || !info.YeniSurumVar)
             {
@@ -329,8 +329,7 @@ public sealed partial class MainWindow : Window
 
         // The height cap of 420 makes long notes scroll inside the dialog instead of stretching
         // it.
-        var kaydir = new ScrollViewer { Content = sayfa, MaxHeight = 420, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
-        return kaydir;
+        return new ScrollViewer { Content = sayfa, MaxHeight = 420, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
     }
 
     private void ApplyPermissions()

@@ -69,9 +69,9 @@ public partial class WarehouseViewModel : ViewModelBase
 
     public async Task LoadAsync()
     {
-        var wares = await _warehouses.ListAsync();
+        var warehouses = await _warehouses.ListAsync();
         Warehouses.Clear();
-        foreach (var warehouse in wares) Warehouses.Add(warehouse);
+        foreach (var warehouse in warehouses) Warehouses.Add(warehouse);
         // Leaves an existing choice untouched on reload, so saving or deleting does not reset the
         // picked warehouse.
         if (SelectedWarehouseIndex < 0 && Warehouses.Count > 0) SelectedWarehouseIndex = 0;
